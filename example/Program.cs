@@ -67,7 +67,7 @@ PrintCanStart("a multi-analyzer beside the jar");
 string save = Path.Combine(Path.GetTempPath(), "PassiveResearchExample.xml");
 game.Save(save);
 WorldComponent_Saving.theInnerPawn = null;
-Console.WriteLine($"\nSaved to {save}; brain forgotten: {CompRefuelable_Refuel_Patch.GetLastRefueled()?.Name}");
+Console.WriteLine($"\nSaved to {save}; brain forgotten: {CompRefuelable_Refuel_Patch.GetLastRefueled()?.Name ?? "none"}");
 game.Load(save);
 Console.WriteLine($"Loaded; the brain in the jar: {CompRefuelable_Refuel_Patch.GetLastRefueled()?.Name}");
 
