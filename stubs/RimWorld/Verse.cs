@@ -371,9 +371,7 @@ namespace Verse
 
     public struct TraverseParms
     {
-        public Pawn pawn;
-
-        public static TraverseParms For(Pawn pawn) => new() { pawn = pawn };
+        public static TraverseParms For(Pawn pawn) => new();
     }
 
     public static class GenClosest
