@@ -51,8 +51,7 @@ Console.WriteLine($"\n{Tab(0)}\n\n{Tab(1)}\n");
 Listing_Standard.clicks.Add("Can Use Colonists");
 Listing_Standard.nextSlider = 10;
 Tab(1);
-Console.WriteLine($"Ticked \"Can Use Colonists\" and moved the slider to 10:\n{Tab(1)}");
-Console.WriteLine($"The jar: UseColonistsAsFuel {jar.UseColonistsAsFuel}, MinIntelligenceLevel {jar.MinIntelligenceLevel}\n");
+Console.WriteLine($"Ticked \"Can Use Colonists\" and moved the slider to 10:\n{Tab(1)}\n");
 
 // Hi-tech research without a hi-tech bench
 ResearchProjectDef hiTech = Project("MicroelectronicsBasics"), withAnalyzer = Project("Fabrication");
@@ -89,4 +88,4 @@ ResearchProjectDef Project(string defName) => DefDatabase<ResearchProjectDef>.Ge
 string Tab(int index) => string.Join("\n", ((ITab)Activator.CreateInstance(jar.def.inspectorTabs[index])).Draw(jar));
 
 void PrintCanStart(string state) =>
-    Console.WriteLine($"With {state}, can start: {hiTech} {hiTech.CanStartNow}, {withAnalyzer} {withAnalyzer.CanStartNow}");
+    Console.WriteLine($"With {state}, can start: {hiTech.defName} {hiTech.CanStartNow}, {withAnalyzer.defName} {withAnalyzer.CanStartNow}");

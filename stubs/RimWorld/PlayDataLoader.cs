@@ -19,7 +19,7 @@ namespace Verse
         private static readonly List<Action> crossRefs = new();
 
         /// Loads the mod folder (src/About/About.xml) above the host's folder as the game does
-        public static ModContentPack LoadAllPlayData()
+        public static void LoadAllPlayData()
         {
             string dir = AppContext.BaseDirectory;
             while (!File.Exists(Path.Combine(dir, "src", "About", "About.xml")))
@@ -44,10 +44,8 @@ namespace Verse
                     field.SetValue(null, Def.Named(field.FieldType, field.Name));
             foreach (Type type in allTypes.Where(t => t.IsDefined(typeof(StaticConstructorOnStartup), false)))
                 RuntimeHelpers.RunClassConstructor(type.TypeHandle);
-            return content;
         }
 
-        /// A full name, or the short name of a game type
         public static Type GetType(string name) =>
             allTypes.FirstOrDefault(t => t.FullName == name || t.Name == name && t.Assembly == typeof(Def).Assembly);
 
@@ -99,7 +97,7 @@ namespace Verse
                 return new IntVec3(xyz[0], xyz[1], xyz[2]);
             }
 
-            return type.IsEnum ? Enum.Parse(type, s) : Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
+            return Convert.ChangeType(s, type, CultureInfo.InvariantCulture);
         }
     }
 
@@ -111,11 +109,10 @@ namespace Verse
         public WorldPawns worldPawns = new();
         public List<GameComponent> components = new();
 
-        /// A new game with one square map
-        public static Game StartNewGame(int mapSize = 20)
+        public static Game StartNewGame()
         {
             Current.Game = new Game();
-            Current.Game.Maps.Add(new Map(mapSize));
+            Current.Game.Maps.Add(new Map(20));
             Current.Game.FillComponents().ForEach(c => c.StartedNewGame());
             return Current.Game;
         }

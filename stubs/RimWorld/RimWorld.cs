@@ -192,7 +192,6 @@ namespace RimWorld
         public CompProperties_AffectedByFacilities() => compClass = typeof(CompAffectedByFacilities);
     }
 
-    /// Linked to each facility on its map whose def it lists
     public class CompAffectedByFacilities : ThingComp
     {
         public List<Thing> LinkedFacilitiesListForReading =>
@@ -219,7 +218,6 @@ namespace RimWorld
     {
         private CompRefuelable Refuelable => job.GetTarget(TargetIndex.A).Thing.TryGetComp<CompRefuelable>();
 
-        /// Takes target B into target A's fuel
         protected override IEnumerable<Toil> MakeNewToils()
         {
             yield return new Toil { initAction = () => Refuelable.Refuel(new List<Thing> { job.GetTarget(TargetIndex.B).Thing }) };

@@ -36,7 +36,7 @@ namespace Verse
 
     public static class Messages
     {
-        public static void Message(string text, MessageTypeDef def, bool historical = true) => Console.WriteLine($"Message ({def}): {text}");
+        public static void Message(string text, MessageTypeDef def, bool historical = true) => Console.WriteLine($"Message ({def.defName}): {text}");
     }
 
     public class Def
@@ -45,8 +45,6 @@ namespace Verse
         internal static readonly List<Def> all = new();
 
         public static Def Named(Type type, string defName) => all.FirstOrDefault(d => type.IsInstanceOfType(d) && d.defName == defName);
-
-        public override string ToString() => defName;
     }
 
     public static class DefDatabase<T> where T : Def
@@ -77,6 +75,12 @@ namespace Verse
     {
         public ThingDef requiredResearchBuilding;
         public List<ThingDef> requiredResearchFacilities;
+        public List<ResearchProjectDef> prerequisites;
+        public float baseCost = 1000f;
+
+        public bool IsFinished => Find.ResearchManager.GetProgress(this) >= baseCost;
+
+        public bool PrerequisitesCompleted => prerequisites?.All(p => p.IsFinished) ?? true;
 
         /// No building required, or the player has one
         public bool CanStartNow => requiredResearchBuilding == null ||
@@ -155,6 +159,8 @@ namespace Verse
 
     public record struct IntVec3(int x, int y, int z)
     {
+        public static readonly IntVec3 Invalid = new(-1, -1, -1);
+
         public bool IsValid => y >= 0;
 
         public static IntVec3 operator +(IntVec3 a, IntVec3 b) => new(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -310,7 +316,6 @@ namespace Verse
 
     public static class ThingMaker
     {
-        /// Of its def's thingClass, with its def's comps; pawns go to the world pawns
         public static Thing MakeThing(ThingDef def)
         {
             var thing = (Thing)Activator.CreateInstance(def.thingClass);
@@ -562,7 +567,6 @@ namespace Verse.AI
 
         public void EndJobWith(JobCondition condition) => ended = condition;
 
-        /// Toil by toil until it ends
         public JobCondition Run()
         {
             foreach (Toil toil in MakeNewToils())

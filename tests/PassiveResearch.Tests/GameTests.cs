@@ -50,23 +50,28 @@ namespace PassiveResearch.Tests
             Assert.Equal((true, false), (hiTech.CanStartNow, withAnalyzer.CanStartNow));
             Host.Spawn("MultiAnalyzer", 4, 5);
             Assert.True(withAnalyzer.CanStartNow);
+            Find.ResearchManager.currentProj = hiTech;
+            Find.ResearchManager.ResearchPerformed(hiTech.baseCost, null);
+            Assert.False(hiTech.CanStartNow);
 
             enhancer.GetComp<CompPowerTrader>().PowerOn = false;
             Assert.Equal((false, false), (hiTech.CanStartNow, withAnalyzer.CanStartNow));
         }
 
         [Fact]
-        public void AResearchPowlNodeOfAHiTechProjectFollowsTheEnhancerNotTheBench()
+        public void AResearchPowlNodeOfAHiTechProjectFollowsTheEnhancerOrTheBench()
         {
             Host.NewGame();
-            Host.Spawn("HiTechResearchBench", 8, 8);
             var node = new ResearchNode(Host.Project("MicroelectronicsBasics"));
-            Assert.True(node.Research.CanStartNow);
+            var locked = new ResearchNode(new ResearchProjectDef { requiredResearchBuilding = node.Research.requiredResearchBuilding, prerequisites = new() { node.Research } });
             Assert.False(node.GetAvailable());
             Assert.True(new ResearchNode(Host.Project("Electricity")).GetAvailable());
 
             Host.Spawn("PassiveResearchBuildingDead", 5, 5);
-            Host.Spawn("PassiveResearchEnhancer", 6, 5);
+            Building enhancer = Host.Spawn("PassiveResearchEnhancer", 6, 5);
+            Assert.Equal((true, false), (node.GetAvailable(), locked.GetAvailable()));
+            enhancer.GetComp<CompPowerTrader>().PowerOn = false;
+            Host.Spawn("HiTechResearchBench", 8, 8);
             Assert.True(node.GetAvailable());
         }
 

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace PassiveResearch.Tests
 {
-    /// The host's part: the mod is loaded once, after ResearchPowl; each test starts its own game with one map
+    /// The host's part: the mod is loaded once, after ResearchPowl; each test starts its own game
     public static class Host
     {
         static Host()

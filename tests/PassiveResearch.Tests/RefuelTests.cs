@@ -34,6 +34,10 @@ namespace PassiveResearch.Tests
             Assert.Equal((900, 5000f), (headless.Age, headless.GetComp<CompRottable>().RotProgress));
             Assert.Equal(1, headless.Position.DistanceToSquared(jar.InteractionCell));
             Assert.Empty(Host.Memories(cara));
+
+            Host.Spawn("MultiAnalyzer", 1, 0);
+            Host.Fill(Host.Spawn("PassiveResearchBuildingDead", 0, 1), Host.Corpse("Bob", 7, 3));
+            Assert.Single(Host.Map.things.OfType<Corpse>());
         }
 
         [Fact]

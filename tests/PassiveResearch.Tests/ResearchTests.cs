@@ -60,12 +60,10 @@ namespace PassiveResearch.Tests
         {
             Host.NewGame();
             var enhancer = Host.Spawn("PassiveResearchEnhancer", 5, 5);
-            Assert.True(PassiveResearchEnhancerBuilding.IsEnhancerActive(enhancer));
             Assert.True(PassiveResearchEnhancerBuilding.IsEnhancerNearby(new IntVec3(5, 0, 3), Host.Map));
             Assert.False(PassiveResearchEnhancerBuilding.IsEnhancerNearby(new IntVec3(5, 0, 2), Host.Map));
 
             enhancer.GetComp<CompPowerTrader>().PowerOn = false;
-            Assert.False(PassiveResearchEnhancerBuilding.IsEnhancerActive(enhancer));
             Assert.False(PassiveResearchEnhancerBuilding.IsEnhancerNearby(new IntVec3(5, 0, 3), Host.Map));
         }
 

@@ -45,7 +45,7 @@ namespace PassiveResearch
                         (from dir in GenAdj.CardinalDirectionsAndInside.Select(dir => center + dir)
                             where dir.Standable(map) && dir != center
                             orderby IntVec3Utility.DistanceToSquared(dir, center)
-                            select dir).FirstOrDefault();
+                            select dir).DefaultIfEmpty(IntVec3.Invalid).First();
                     
                     if (emptyCell.IsValid)
                     {

@@ -31,7 +31,7 @@ namespace PassiveResearch
         [HarmonyPrefix]
         public static bool Prefix(ref bool __result, ResearchProjectDef ___Research)
         {
-            if (___Research.requiredResearchBuilding?.defName == "HiTechResearchBench")
+            if (!___Research.IsFinished && ___Research.PrerequisitesCompleted && ___Research.requiredResearchBuilding?.defName == "HiTechResearchBench")
             {
                 if (RequiresMultiAnalyzer(___Research))
                 {
@@ -43,8 +43,8 @@ namespace PassiveResearch
                     __result = PassiveResearchBuildingDead.AnyConnectedPassiveResearchEnhancer();
                 }
                 
-                // Skip the original method by returning false
-                return false;
+                // Skip the original method when the enhancer stands in for the bench
+                return !__result;
             }
             return true;
         }

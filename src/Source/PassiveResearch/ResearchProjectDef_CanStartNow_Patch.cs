@@ -15,7 +15,7 @@ namespace PassiveResearch
         public static void Postfix(ResearchProjectDef __instance, ref bool __result)
         {
             // Check if the current result is false, and the researchBuilding is of type HiTechResearchBench
-            if (!__result && __instance.requiredResearchBuilding?.defName == "HiTechResearchBench")
+            if (!__result && !__instance.IsFinished && __instance.PrerequisitesCompleted && __instance.requiredResearchBuilding?.defName == "HiTechResearchBench")
             {
                 // Check if the required research facilities includes MultiAnalyzer
                 if (RequiresMultiAnalyzer(__instance))
