@@ -30,32 +30,26 @@ namespace PassiveResearch
             if (pawn == null)
                 return 1f;
 
-            if (pawn != null)
-            {
-                // Research efficiency based on intelligence
-                float intelligenceEfficiency =
-                    Mathf.Clamp(pawn.skills.GetSkill(SkillDefOf.Intellectual).Level / 5f, 0.3f, 2f);
+            // Research efficiency based on intelligence
+            float intelligenceEfficiency =
+                Mathf.Clamp(pawn.skills.GetSkill(SkillDefOf.Intellectual).Level / 5f, 0.3f, 2f);
 
-                // Research efficiency based on brain part health
-                // Get the first part in the list with the 'Brain' tag
-                BodyPartRecord brainPart =
-                    pawn.RaceProps.body.GetPartsWithDef(BodyPartDefOf.Brain).FirstOrDefault();
+            // Research efficiency based on brain part health
+            // Get the first part in the list with the 'Brain' tag
+            BodyPartRecord brainPart =
+                pawn.RaceProps.body.GetPartsWithDef(BodyPartDefOf.Brain).FirstOrDefault();
 
-                float brainPartEfficiency = Mathf.Clamp(brainPart.def.hitPoints, 0f, 1f);
+            float brainPartEfficiency = Mathf.Clamp(brainPart.def.hitPoints, 0f, 1f);
 
-                // Calculate the overall research efficiency
-                float researchEfficiency = (intelligenceEfficiency + brainPartEfficiency) / 2f;
-                return researchEfficiency;
-            }
-
-            return 1f;
+            // Calculate the overall research efficiency
+            float researchEfficiency = (intelligenceEfficiency + brainPartEfficiency) / 2f;
+            return researchEfficiency;
         }
 
         /// Display info while hovering over the building
         public override string GetInspectString()
         {
             StringBuilder stringBuilder = new StringBuilder();
-            stringBuilder.Clear();
             stringBuilder.Append(base.GetInspectString());
             Pawn pawn = CompRefuelable_Refuel_Patch.GetLastRefueled();
             if (pawn != null)
@@ -69,7 +63,6 @@ namespace PassiveResearch
             if (!fuelComp.HasFuel)
             {
                 stringBuilder.Clear();
-                pawn = null;
 
                 stringBuilder.Append(base.GetInspectString());
                 stringBuilder.AppendLine();
