@@ -16,12 +16,12 @@ namespace PassiveResearch
 
         public static bool IsEnhancerActive(Building enhancer)
         {
-            PassiveResearchEnhancerBuilding passiveResearcherNutrientDispenserBuilding =
+            PassiveResearchEnhancerBuilding enhancerBuilding =
                 enhancer as PassiveResearchEnhancerBuilding;
-            if (passiveResearcherNutrientDispenserBuilding != null)
+            if (enhancerBuilding != null)
             {
                 // The enhancer is active while it is powered
-                return passiveResearcherNutrientDispenserBuilding.powerComp.PowerOn;
+                return enhancerBuilding.powerComp.PowerOn;
             }
 
             return false;
