@@ -34,16 +34,16 @@ namespace PassiveResearch
 
                 if (PassiveResearchBuildingDead.AnyConnectedPassiveResearchEnhancer())
                 {
-                    listingStandard.Label(string.Format("A nutrient system is connected"));
+                    listingStandard.Label("A nutrient system is connected");
                 }
 
                 if (PassiveResearchBuildingDead.AnyConnectedMultiAnalyzer())
                 {
-                    listingStandard.Label(string.Format("A multianalyzer is connected"));
+                    listingStandard.Label("A multianalyzer is connected");
                 }
             }
             else
-                listingStandard.Label(string.Format("No brain inserted!"));
+                listingStandard.Label("No brain inserted!");
 
             listingStandard.End();
         }
