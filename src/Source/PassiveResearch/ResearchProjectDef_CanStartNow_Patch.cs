@@ -32,7 +32,7 @@ namespace PassiveResearch
             }
         }
 
-         private static bool RequiresMultiAnalyzer(ResearchProjectDef researchProjectDef)
+        private static bool RequiresMultiAnalyzer(ResearchProjectDef researchProjectDef)
         {
             // Check if the research facilities list includes MultiAnalyzer
             if (researchProjectDef.requiredResearchFacilities != null)
