@@ -19,7 +19,6 @@ namespace PassiveResearch
     {
         private static void Postfix(JobDriver_Refuel __instance, ref IEnumerable<Toil> __result)
         {
-            List<Toil> toils = __result.ToList();
             List<Toil> newToils = new List<Toil>();
 
             Toil checkMissingHeadAfterComplete = new Toil
@@ -27,7 +26,7 @@ namespace PassiveResearch
                 initAction = () =>
                 {
                     CompRefuelable compRefuelable = __instance.job.GetTarget(TargetIndex.A).Thing.TryGetComp<CompRefuelable>();
-                    if (compRefuelable?.parent is PassiveResearchBuildingDead building)
+                    if (compRefuelable?.parent is PassiveResearchBuildingDead)
                     {
                         if (__instance.job.GetTarget(TargetIndex.B).Thing is Corpse corpse && !HasHead(corpse.InnerPawn))
                         {
@@ -38,7 +37,7 @@ namespace PassiveResearch
             };
 
             newToils.Add(checkMissingHeadAfterComplete);
-            newToils.AddRange(toils);
+            newToils.AddRange(__result);
 
             __result = newToils;
         }
@@ -91,7 +90,7 @@ namespace PassiveResearch
         }
 
         /// <summary>
-        /// Apply some settings which should only be used when the fuel in a pasive researcher is missing
+        /// Apply some settings which should only be used when the fuel in a passive researcher is missing
         /// The refuel job gets all 'human corpses' and adds filters to use colonist corpses or only use corpses with
         /// a certain intelligence level. For example: You can set the intelligence level to 10 and only corpses
         /// with an intelligence level of at least 10 will be used.
@@ -107,7 +106,7 @@ namespace PassiveResearch
                     Corpse corpse = JobDriver_Refuel_Patch.FindValidCorpse(pawn,
                         compRefuelable,
                         building.UseColonistsAsFuel,
-                        building.MinIntelligenceLevel );
+                        building.MinIntelligenceLevel);
 
                     if (corpse != null)
                     {
