@@ -21,7 +21,7 @@ namespace PassiveResearch
         {
             List<Toil> newToils = new List<Toil>();
 
-            Toil checkMissingHeadAfterComplete = new Toil
+            Toil checkMissingHead = new Toil
             {
                 initAction = () =>
                 {
@@ -36,7 +36,7 @@ namespace PassiveResearch
                 }
             };
 
-            newToils.Add(checkMissingHeadAfterComplete);
+            newToils.Add(checkMissingHead);
             newToils.AddRange(__result);
 
             __result = newToils;
@@ -96,7 +96,7 @@ namespace PassiveResearch
         /// with an intelligence level of at least 10 will be used.
         /// </summary>
         [HarmonyPatch(typeof(WorkGiver_Refuel), "JobOnThing")]
-        public static class WorkGiver_Refuel_RefillJob_Patch
+        public static class WorkGiver_Refuel_JobOnThing_Patch
         {
             public static bool Prefix(ref Job __result, WorkGiver_Refuel __instance, Pawn pawn, Thing t, bool forced = false)
             {
