@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using HarmonyLib;
 using RimWorld;
@@ -5,30 +6,19 @@ using Verse;
 
 namespace PassiveResearch
 {
-    [HarmonyPatch(typeof(CompRefuelable), "Refuel", new[] { typeof(System.Collections.Generic.List<Thing>) })]
+    [HarmonyPatch(typeof(CompRefuelable), "Refuel", new[] { typeof(List<Thing>) })]
     public static class CompRefuelable_Refuel_Patch
     {
-        // Store the last corpse we've used as fuel
-        private static Thing lastFuel;
-
-        // Something to store the lastCorpse we fed to the newly created corpse, so we can't lose it's InnerPawn
-        private static Corpse theCorpse;
-
         private static Pawn theInnerPawn => WorldComponent_Saving.theInnerPawn;
-        // Prefix method which gets executed before the vanilla Refuel() method
 
-        public static void Prefix(CompRefuelable __instance, System.Collections.Generic.List<Thing> fuelThings)
+        // Prefix method which gets executed before the vanilla Refuel() method
+        public static void Prefix(CompRefuelable __instance, List<Thing> fuelThings)
         {
             if (fuelThings != null && fuelThings.Count > 0)
             {
                 // Fetch the last eaten object
-                if (fuelThings[0] is Corpse)
+                if (fuelThings[0] is Corpse theCorpse)
                 {
-                    lastFuel = fuelThings[0];
-
-                    // Get the actual corpse
-                    theCorpse = lastFuel as Corpse;
-
                     // Save the InnerPawn in the World, so we can't lose it
                     WorldComponent_Saving.theInnerPawn = theCorpse.InnerPawn;
 
@@ -57,8 +47,6 @@ namespace PassiveResearch
                             ApplyColonistUsedAsFuelDebuff(map);
                         }
                     }
-
-                    theCorpse = null;
                 }
             }
         }
