@@ -32,10 +32,10 @@ namespace PassiveResearch
                     // Find an empty cell around it
                     IntVec3 center = building.InteractionCell;
                     IntVec3 emptyCell =
-                        (from dir in GenAdj.CardinalDirectionsAndInside.Select(dir => center + dir)
-                            where dir.Standable(map) && dir != center
-                            orderby IntVec3Utility.DistanceToSquared(dir, center)
-                            select dir).DefaultIfEmpty(IntVec3.Invalid).First();
+                        (from cell in GenAdj.CardinalDirectionsAndInside.Select(dir => center + dir)
+                            where cell.Standable(map) && cell != center
+                            orderby IntVec3Utility.DistanceToSquared(cell, center)
+                            select cell).DefaultIfEmpty(IntVec3.Invalid).First();
                     
                     if (emptyCell.IsValid)
                     {
