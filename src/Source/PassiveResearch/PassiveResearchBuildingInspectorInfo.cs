@@ -5,7 +5,6 @@ using Verse;
 
 namespace PassiveResearch
 {
-    [DefOf]
     public class PassiveResearchBuildingInspectorInfo : ITab
     {
         private static readonly Vector2 WinSize = new Vector2(300f, 200f);

@@ -1,10 +1,8 @@
-using RimWorld;
 using UnityEngine;
 using Verse;
 
 namespace PassiveResearch
 {
-    [DefOf]
     public class PassiveResearchBuildingInspectorOptions : ITab
     {
         private static readonly Vector2 WinSize = new Vector2(300f, 200f);
