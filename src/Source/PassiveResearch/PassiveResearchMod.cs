@@ -6,7 +6,6 @@ namespace PassiveResearch
     /// <summary>
     /// Class which inits the mod itself
     /// </summary>
-    [StaticConstructorOnStartup]
     public class PassiveResearchMod : Mod
     {
         public PassiveResearchMod(ModContentPack content) : base(content)
