@@ -40,7 +40,7 @@ namespace Verse
             crossRefs.ForEach(resolve => resolve());
 
             foreach (Type type in allTypes.Where(t => t.IsDefined(typeof(DefOf), false)))
-                foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Static).Where(f => typeof(Def).IsAssignableFrom(f.FieldType)))
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Public | BindingFlags.Static))
                     field.SetValue(null, Def.Named(field.FieldType, field.Name));
             foreach (Type type in allTypes.Where(t => t.IsDefined(typeof(StaticConstructorOnStartup), false)))
                 RuntimeHelpers.RunClassConstructor(type.TypeHandle);
