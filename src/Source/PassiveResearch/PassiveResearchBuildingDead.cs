@@ -178,8 +178,6 @@ namespace PassiveResearch
                         float researchPoints = 115f * researchEfficiency;
                         Find.ResearchManager.ResearchPerformed(researchPoints, null);
                     }
-
-                    return;
                 }
             }
         }
